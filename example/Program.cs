@@ -90,7 +90,7 @@ public static class Game
 
     static void BuildGame()
     {
-        var sounds = Add<SoundManager>("Sounds").gameObject;
+        Add<SoundManager>("Sounds");
         var money = Add<MyMoneyManager>("MoneyManager");
         money.plusValue = 50;
         money.moneyText = Add<Text>("MoneyText");
@@ -116,9 +116,10 @@ public static class Game
         game.flawlessPanel = Child(game.finishPanel, "FlawlessPanel", false);
         game.characterSelectObjects = new GameObject("CharacterSelectObjects", false);
         game.characterSelectPanel = new GameObject("CharacterSelectPanel", false);
-        game.clickSound = sounds.AddComponent<AudioSource>();
-        game.tapSound = sounds.AddComponent<AudioSource>();
-        game.punchSound = sounds.AddComponent<AudioSource>();
+        // On the level's own object: a reloaded scene's copy of Sounds is destroyed.
+        game.clickSound = game.gameObject.AddComponent<AudioSource>();
+        game.tapSound = game.gameObject.AddComponent<AudioSource>();
+        game.punchSound = game.gameObject.AddComponent<AudioSource>();
 
         var rateUs = Add<RateUs>("RateUsPanel");
         rateUs.iOSAppID = "YOUR_IOS_APP_ID";

@@ -41,13 +41,17 @@ namespace UnityEngine
         {
             activeScene = pendingScene;
             pendingScene = null;
-            var removed = objects.Where(o => !kept.Contains(o.transform.root.gameObject)).ToList();
-            Disable(removed.Where(o => o.activeInHierarchy));
-            objects.RemoveAll(removed.Contains);
+            Remove(objects.Where(o => !kept.Contains(o.transform.root.gameObject)).ToList());
             building = true;
             scenes[activeScene]();
             building = false;
             Wake(objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).Where(c => !c.awake).ToList());
+        }
+
+        internal static void Remove(List<GameObject> removed)
+        {
+            Disable(removed.Where(o => o.activeInHierarchy));
+            objects.RemoveAll(removed.Contains);
         }
 
         internal static void Disable(IEnumerable<GameObject> hidden)
@@ -79,15 +83,24 @@ namespace UnityEngine
     {
         public string name;
 
-        public static implicit operator bool(Object target) => target != null;
+        /// <summary>False for null and, as in the engine, for a destroyed object or one from before Engine.Reset.</summary>
+        public static implicit operator bool(Object target) =>
+            target != null && Engine.objects.Contains(Owner(target));
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.Prepend<Object>(o)).OfType<T>().ToArray();
 
-        public static void DontDestroyOnLoad(Object target) =>
-            Engine.kept.Add(target as GameObject ?? ((Component)target).gameObject);
+        /// <summary>Removes a game object with its children at once, where the engine waits for the frame's end.</summary>
+        public static void Destroy(Object target) =>
+            Engine.Remove(Engine.objects.Where(o => Under(o.transform, ((GameObject)target).transform)).ToList());
+
+        static bool Under(Transform transform, Transform top) => transform != null && (transform == top || Under(transform.parent, top));
+
+        public static void DontDestroyOnLoad(Object target) => Engine.kept.Add(Owner(target));
+
+        static GameObject Owner(Object target) => target as GameObject ?? ((Component)target).gameObject;
     }
 
     public class GameObject : Object

@@ -228,7 +228,8 @@ public class GameTests : IDisposable
         var sounds = UnityEngine.Object.FindObjectOfType<SoundManager>();
         var menu = GameObject.Find("MenuPanel");
         Tap("GameManager.RestartButton");
-        Assert.Contains(sounds, UnityEngine.Object.FindObjectsOfType<SoundManager>());
+        Tap("GameManager.RestartButton");
+        Assert.Same(sounds, Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundManager>()));
         Assert.NotSame(menu, GameObject.Find("MenuPanel"));
     }
 
