@@ -24,7 +24,7 @@ public class MyGameManager : MonoBehaviour
     public GameObject nextLevelButton;
     public GameObject restartButton;
     public GameObject earnMoneyText;
-    int doubleClick = 0;
+    int settingsShown = 0;
     public GameObject mainCamera;
     public GameObject characterSelectObjects;
     public GameObject characterSelectPanel;
@@ -176,19 +176,19 @@ public class MyGameManager : MonoBehaviour
 
     public void Settings()
     {
-        // doubleClick flips between 0 and 1, so each tap shows or hides the restore and sound
+        // settingsShown flips between 0 and 1, so each tap shows or hides the restore and sound
         // buttons.
-        if (doubleClick == 0)
+        if (settingsShown == 0)
         {
             restoreButton.gameObject.SetActive(true);
             soundOnOffButton.gameObject.SetActive(true);
-            doubleClick = 1;
+            settingsShown = 1;
         }
-        else if (doubleClick == 1)
+        else if (settingsShown == 1)
         {
             restoreButton.gameObject.SetActive(false);
             soundOnOffButton.gameObject.SetActive(false);
-            doubleClick = 0;
+            settingsShown = 0;
         }
 
     }
